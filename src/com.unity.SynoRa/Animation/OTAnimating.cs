@@ -1,0 +1,53 @@
+using UnityEngine;
+
+namespace AnimationOrTween
+{
+	/// <summary>
+	/// Trigger allow you to specify when the animation should take place.
+	/// </summary>
+
+	public enum Trigger
+	{
+		OnClick,
+		OnHover,
+		OnPress,
+		OnHoverTrue,
+		OnHoverFalse,
+		OnPressTrue,
+		OnPressFalse,
+		OnActivate,
+		OnActivateTrue,
+		OnActivateFalse,
+		OnDoubleClick,
+		OnSelect,
+		OnSelectTrue,
+		OnSelectFalse,
+	}
+
+	/// <summary>
+	/// LimitedDirection.
+	/// </summary>
+	public enum Direction
+	{
+		Reverse = -1,
+		Toggle = 0,
+		Forward = 1,
+	}
+
+	/// <summary>
+	/// DisableCondition.
+	/// </summary>
+	public enum DisableCondition
+	{
+		DisableAfterReverse = -1,
+		DoNotDisable = 0,
+		DisableAfterForward = 1,
+	}
+
+	public enum EnableCondition
+	{
+		DoNothing = 0,
+		EnableThenPlay = 1,
+		IgnoreDisabledState = 2,
+	}
+}
