@@ -25,12 +25,17 @@ public class GameTests {
 		printed = output.ToString();
 	}
 
+	// What was printed since the mark.
+	string Since(int mark) {
+		return output.GetStringBuilder().ToString(mark, output.GetStringBuilder().Length - mark);
+	}
+
 	// What the commands printed.
 	string Run(params string[] commands) {
 		int mark = output.GetStringBuilder().Length;
 		foreach (string command in commands)
 			Host.Run(command);
-		return printed = output.GetStringBuilder().ToString(mark, output.GetStringBuilder().Length - mark);
+		return printed = Since(mark);
 	}
 
 	bool Shown(string name) {
@@ -49,7 +54,7 @@ public class GameTests {
 		for (int f = 0; f < frames && !done(); f++)
 			Run("wait 1");
 		Assert.True(done());
-		return output.GetStringBuilder().ToString(mark, output.GetStringBuilder().Length - mark);
+		return Since(mark);
 	}
 
 	// The race under way; firstTile, if given, sets the roads of the tile the race starts on.
@@ -87,7 +92,7 @@ public class GameTests {
 				Run("wait 1");
 		}
 		Assert.Equal(score, Score());
-		return output.GetStringBuilder().ToString(mark, output.GetStringBuilder().Length - mark);
+		return Since(mark);
 	}
 
 	// A turn where there is no road: the drone drifts into the side.
