@@ -311,7 +311,7 @@ public class GameTests {
 			int[] portals = Enumerable.Range(0, 4).Select(city.GetPortalInfo).ToArray();
 			int[] exits = Enumerable.Range(0, 4).Where(i => portals[i] == 1).ToArray();
 			Assert.Equal(-1, portals[n % 4]);
-			Assert.Equal(n % 4, city.GetExtrancePortalID());
+			Assert.Equal(n % 4, city.GetEntrancePortalID());
 			Assert.NotEmpty(exits);
 			Assert.Equal(exits, Enumerable.Range(0, city.GetNumExits()).Select(city.GetExitID));
 			Assert.Same(entrance, city.GetExitTile(n % 4));

@@ -53,7 +53,7 @@ public class CityTile : MonoBehaviour {
 		transform.Find(GraphicsChildTileName()).gameObject.SetActive(false);
 	}
 
-	public int GetExtrancePortalID() {
+	public int GetEntrancePortalID() {
 		return entrancePortalID;
 	}
 

@@ -11,7 +11,7 @@ public class ProtoEnemy : MonoBehaviour {
 	//the tile it heads for, from that tile's entrance
 	public void SetCurrentTile(Transform tile) {
 		currentTile = tile;
-		heading = headingByEntrance[tile.GetComponent<CityTile>().GetExtrancePortalID()];
+		heading = headingByEntrance[tile.GetComponent<CityTile>().GetEntrancePortalID()];
 	}
 
 	public void SetSpeed(float newSpeed) {

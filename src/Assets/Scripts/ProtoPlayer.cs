@@ -303,7 +303,7 @@ public class ProtoPlayer : MonoBehaviour
         }
     }
 
-	private void FixGettingToCloseToEnemy()
+	private void FixGettingTooCloseToEnemy()
 	{
 		Vector3 deltaPos = transform.position - transformEnemy.position;
         float deltaPosSqr = deltaPos.sqrMagnitude;
@@ -354,7 +354,7 @@ public class ProtoPlayer : MonoBehaviour
         curCityTile = currentTile.GetComponent<CityTile>();
 
 
-        switch (curCityTile.GetExtrancePortalID())
+        switch (curCityTile.GetEntrancePortalID())
         {
             case 0:
                 heading = new Vector3(0, 0, 1);
@@ -382,7 +382,7 @@ public class ProtoPlayer : MonoBehaviour
         if (inIntersection)
         {
             int desiredExitID = 0;
-            switch (curCityTile.GetExtrancePortalID())
+            switch (curCityTile.GetEntrancePortalID())
             {
                 case 0:
                     if (directionID == 1)
@@ -461,7 +461,7 @@ public class ProtoPlayer : MonoBehaviour
 
     private void HitWall(int directionID)
     {
-        int entrancePortID = curCityTile.GetExtrancePortalID();
+        int entrancePortID = curCityTile.GetEntrancePortalID();
         Debug.Log("entranceID=" + entrancePortID);
         if (entrancePortID == 1 || entrancePortID == 2)
         {
@@ -476,7 +476,7 @@ public class ProtoPlayer : MonoBehaviour
     //MUST always go through this method for turns only
     private void SetNewCurrentTile(Transform tile)
     {
-        int currentPort = curCityTile.GetExtrancePortalID();
+        int currentPort = curCityTile.GetEntrancePortalID();
 
         Transform oldExitTile = curCityTile.GetExitTile(currentPort);
         if (oldExitTile) //Recycle the oldExitTile
@@ -516,7 +516,7 @@ public class ProtoPlayer : MonoBehaviour
         float speed = 1.5f;
         
         Vector3 tempVec = transform.position;
-        int entrancePortID = curCityTile.GetExtrancePortalID();
+        int entrancePortID = curCityTile.GetEntrancePortalID();
 
         switch (entrancePortID)
         {
@@ -604,7 +604,7 @@ public class ProtoPlayer : MonoBehaviour
         float minZ = -0.8f;
         float maxZ = 0.5f;
 
-        int entrancePortID = curCityTile.GetExtrancePortalID();
+        int entrancePortID = curCityTile.GetEntrancePortalID();
 
         switch (entrancePortID)
         {
@@ -641,7 +641,7 @@ public class ProtoPlayer : MonoBehaviour
         float minZ = -0.5f;
         float maxZ = 0.5f;
 
-        int entrancePortID = curCityTile.GetExtrancePortalID();
+        int entrancePortID = curCityTile.GetEntrancePortalID();
 
         switch (entrancePortID)
         {
@@ -748,7 +748,7 @@ public class ProtoPlayer : MonoBehaviour
                 Transform portalTile = curCityTile.GetExitTile(i);
                 if (portalTile.GetComponent<CityTile>().HasEnemyBeenToTile())
                 {
-                    switch (curCityTile.GetExtrancePortalID())
+                    switch (curCityTile.GetEntrancePortalID())
                     {
                         case 0:
                             switch (i)
@@ -911,7 +911,7 @@ public class ProtoPlayer : MonoBehaviour
         }
 
 
-        int curEntrancePortID = curCityTile.GetExtrancePortalID();
+        int curEntrancePortID = curCityTile.GetEntrancePortalID();
 
         switch (curEntrancePortID)
         {
@@ -999,7 +999,7 @@ public class ProtoPlayer : MonoBehaviour
             if (wasInIntersection)
             {
                 int backPortID = 0;
-                switch (curCityTile.GetExtrancePortalID())
+                switch (curCityTile.GetEntrancePortalID())
                 {
                     case 0:
                         backPortID = 2;
@@ -1046,7 +1046,7 @@ public class ProtoPlayer : MonoBehaviour
 		}
 		else
 		{
-		    FixGettingToCloseToEnemy();            
+		    FixGettingTooCloseToEnemy();            
 		}
     }
 
