@@ -159,13 +159,13 @@ public class TileControl : MonoBehaviour {
 		int numExits = cityTile.GetNumExits();
 
 		int rand = randy.Next (numExits);
-		int temp = tile.GetComponent<CityTile>().GetExitID(rand);
+		int exitID = tile.GetComponent<CityTile>().GetExitID(rand);
 
 		//if we haven't created the exit, create it
-		if (cityTile.GetExitTile(temp) == null) {
+		if (cityTile.GetExitTile(exitID) == null) {
 			Vector3 spawnPosition = Vector3.zero;
 			int entrancePortalID = 0;
-			switch (temp) {
+			switch (exitID) {
 			case 0:
 				spawnPosition = tile.position + tileSize*new Vector3 (0,0,-1);
 				entrancePortalID = 2;
@@ -187,11 +187,11 @@ public class TileControl : MonoBehaviour {
 			Transform newTile = tilePrefab.Spawn(spawnPosition);
 			newTile.GetComponent<CityTile> ().SetEntrancePortal (entrancePortalID, tile);
 			newTile.GetComponent<CityTile> ().EnemyHasBeenToTile ();
-			cityTile.SetExitTile (temp, newTile);
+			cityTile.SetExitTile (exitID, newTile);
 			
 			return newTile;
 		} else {
-			Transform returnTile = cityTile.GetExitTile(temp);
+			Transform returnTile = cityTile.GetExitTile(exitID);
 			returnTile.GetComponent<CityTile>().EnemyHasBeenToTile();
 			return returnTile;
 		}

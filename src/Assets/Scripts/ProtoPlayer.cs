@@ -513,7 +513,7 @@ public class ProtoPlayer : MonoBehaviour
 
     private Vector3 MoveTowardCenterOfStreet()
     {
-        float speed = 1.5f;
+        float centeringSpeed = 1.5f;
         
         Vector3 tempVec = transform.position;
         int entrancePortID = curCityTile.GetEntrancePortalID();
@@ -532,7 +532,7 @@ public class ProtoPlayer : MonoBehaviour
                 }
                 else
                 {
-                    float distance = speed*Time.deltaTime;
+                    float distance = centeringSpeed*Time.deltaTime;
                     curX = Mathf.MoveTowards(curX, newX, distance);
                 }
 
@@ -550,7 +550,7 @@ public class ProtoPlayer : MonoBehaviour
                 }
                 else
                 {
-                    float distance = speed*Time.deltaTime;
+                    float distance = centeringSpeed*Time.deltaTime;
                     curZ = Mathf.MoveTowards(curZ, newZ, distance);
                 }
 
@@ -1035,9 +1035,9 @@ public class ProtoPlayer : MonoBehaviour
 
         float step = delta*Time.deltaTime;
 
-        Vector3 temp = Vector3.RotateTowards(transform.forward, heading, step, 0.0f);
+        Vector3 newDirection = Vector3.RotateTowards(transform.forward, heading, step, 0.0f);
 
-        transform.rotation = Quaternion.LookRotation(temp);
+        transform.rotation = Quaternion.LookRotation(newDirection);
 
 
 		if(startTimer < 2f)
