@@ -71,48 +71,37 @@ public class TileControl : MonoBehaviour {
 
 		switch (combinationKey) {
 		case 1010:
-			Transform t1 = returnTile.Find("StraightTile1010");
-			t1.gameObject.SetActive(true);
+			returnTile.Find("StraightTile1010").gameObject.SetActive(true);
 			break;
 		case 101:
-			Transform t2 = returnTile.Find("StraightTile0101");
-			t2.gameObject.SetActive(true);
+			returnTile.Find("StraightTile0101").gameObject.SetActive(true);
 			break;
 		case 111:
-			Transform t3 = returnTile.Find("StraightTile0111");
-			t3.gameObject.SetActive(true);
+			returnTile.Find("StraightTile0111").gameObject.SetActive(true);
 			break;
 		case 11:
-			Transform t4 = returnTile.Find("StraightTile0011");
-			t4.gameObject.SetActive(true);
+			returnTile.Find("StraightTile0011").gameObject.SetActive(true);
 			break;
 		case 1011:
-			Transform t5 = returnTile.Find("StraightTile1011");
-			t5.gameObject.SetActive(true);
+			returnTile.Find("StraightTile1011").gameObject.SetActive(true);
 			break;
 		case 1001:
-			Transform t6 = returnTile.Find("StraightTile1001");
-			t6.gameObject.SetActive(true);
+			returnTile.Find("StraightTile1001").gameObject.SetActive(true);
 			break;
 		case 1101:
-			Transform t7 = returnTile.Find("StraightTile1101");
-			t7.gameObject.SetActive(true);
+			returnTile.Find("StraightTile1101").gameObject.SetActive(true);
 			break;
 		case 1100:
-			Transform t8 = returnTile.Find("StraightTile1100");
-			t8.gameObject.SetActive(true);
+			returnTile.Find("StraightTile1100").gameObject.SetActive(true);
 			break;
 		case 1111:
-			Transform t9 = returnTile.Find("StraightTile1111");
-			t9.gameObject.SetActive(true);
+			returnTile.Find("StraightTile1111").gameObject.SetActive(true);
 			break;
 		case 1110:
-			Transform t10 = returnTile.Find("StraightTile1110");
-			t10.gameObject.SetActive(true);
+			returnTile.Find("StraightTile1110").gameObject.SetActive(true);
 			break;
 		case 110:
-			Transform t11 = returnTile.Find("StraightTile0110");
-			t11.gameObject.SetActive(true);
+			returnTile.Find("StraightTile0110").gameObject.SetActive(true);
 			break;
 		}
 
