@@ -919,7 +919,7 @@ public class ProtoPlayer : MonoBehaviour
                 //if we are too far north, you failed
                 if (curCityTile.GetPortalInfo(2) == 0)
                 {
-                    if (transform.position.z + (0.5f) * transform.localScale.z >= currentTile.transform.position.z + 0.5f)
+                    if (transform.position.z + (0.5f) * transform.localScale.z >= currentTile.position.z + 0.5f)
                     {
                         PlayCrashSound();
                         GameOver();
@@ -929,7 +929,7 @@ public class ProtoPlayer : MonoBehaviour
             case 1:
                 if (curCityTile.GetPortalInfo(3) == 0)
                 {
-                    if (transform.position.x + (0.5f) * transform.localScale.x >= currentTile.transform.position.x + 0.5f)
+                    if (transform.position.x + (0.5f) * transform.localScale.x >= currentTile.position.x + 0.5f)
                     {
                         PlayCrashSound();
                         GameOver();
@@ -939,7 +939,7 @@ public class ProtoPlayer : MonoBehaviour
             case 2:
                 if (curCityTile.GetPortalInfo(0) == 0)
                 {
-                    if (transform.position.z - (0.5f) * transform.localScale.z <= currentTile.transform.position.z - 0.5f)
+                    if (transform.position.z - (0.5f) * transform.localScale.z <= currentTile.position.z - 0.5f)
                     {
                         PlayCrashSound();
                         GameOver();
@@ -949,7 +949,7 @@ public class ProtoPlayer : MonoBehaviour
             case 3:
                 if (curCityTile.GetPortalInfo(1) == 0)
                 {
-                    if (transform.position.x - (0.5f)*transform.localScale.x <= currentTile.transform.position.x - 0.5f)
+                    if (transform.position.x - (0.5f)*transform.localScale.x <= currentTile.position.x - 0.5f)
                     {
                         PlayCrashSound();
                         GameOver();
