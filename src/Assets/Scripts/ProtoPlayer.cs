@@ -970,7 +970,7 @@ public class ProtoPlayer : MonoBehaviour
         
 		if(startTimer < 2f) //Avoid NAN
 		{
-		    startSpeed = Mathf.Lerp(0f, 3f, startTimer*0.5f);
+		    startSpeed = Mathf.Lerp(0f, DEFAULT_SPEED, startTimer*0.5f);
 		    transform.position = transform.position + Time.deltaTime*startSpeed*heading;            
 		}
         else
